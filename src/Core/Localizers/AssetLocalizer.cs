@@ -36,6 +36,23 @@ public partial class AssetLocalizer : Abstractions.IAssetLocalizer
 	public T? Localize<T>(LocalizationEntry entry) where T : Object
 		=> Localize<T>(entry, _service.Language, _service.LocalePolicy);
 
+	public T? Localize<T>(LocalizationEntry entry, Locale language, LocalePolicy policy) where T : Object
+	{
+		// Returns only what LoadAsync has loaded, keyed as it keys it: the policy's prefix first,
+		// then the fallback locale's prefix with the fallback policy. Nothing is loaded here.
+		if (policy != default && !string.IsNullOrEmpty(policy.TablePrefix)
+			&& _assetRegistry.TryGet(entry.WithPrefix(policy.TablePrefix), language, policy, out var asset)
+			&& asset is T found)
+			return found;
+
+		var fallbackPolicy = _config.FallbackLocale.LocalePolicy;
+		if (!string.IsNullOrEmpty(fallbackPolicy.TablePrefix)
+			&& _assetRegistry.TryGet(entry.WithPrefix(fallbackPolicy.TablePrefix), language, fallbackPolicy, out asset))
+			return asset as T;
+
+		return null;
+	}
+
 	public Task<T?> LocalizeAsync<T>(LocalizationEntry entry, CancellationToken ct = default) where T : Object
 		=> LocalizeAsync<T>(entry, _service.Language, _service.LocalePolicy, ct);
 
@@ -71,6 +88,14 @@ public partial class AssetLocalizer : Abstractions.IAssetLocalizer
 		var fallbackPolicy = _config.FallbackLocale.LocalePolicy;
 		if (!string.IsNullOrEmpty(fallbackPolicy.TablePrefix))
 			await LoadInternalAsync(entry, fallbackPolicy.TablePrefix, language, fallbackPolicy, ct);
+	}
+
+	async Task<T?> ResolveAsync<T>(LocalizationEntry entry, string tablePrefix, Locale language, LocalePolicy policy, CancellationToken ct) where T : Object
+	{
+		// Loading through the registry tracks the handle, so a later Release pairs with it. A
+		// missing table or key leaves a null asset.
+		await LoadInternalAsync(entry, tablePrefix, language, policy, ct);
+		return _assetRegistry.TryGet(entry.WithPrefix(tablePrefix), language, policy, out var asset) ? asset as T : null;
 	}
 
 	async Task LoadInternalAsync(LocalizationEntry entry, string tablePrefix, Locale locale, LocalePolicy policy, CancellationToken ct)

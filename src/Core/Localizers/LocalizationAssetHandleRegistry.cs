@@ -53,10 +53,12 @@ namespace Mosaic.Localization.Runtime.Core.Localizers
                     return pending;
 
                 // The async method runs synchronously up to its first await, so the loader starts
-                // while the lock is still held.
+                // while the lock is still held; a load that completes at once has already stored its
+                // handle, so only a pending one is recorded as in flight.
                 var task = CreateLoadTask(entry, locale, policy, loader);
 
-                _inFlight[key] = task;
+                if (!task.IsCompleted)
+                    _inFlight[key] = task;
                 return task;
             }
         }
@@ -120,7 +122,7 @@ namespace Mosaic.Localization.Runtime.Core.Localizers
                 {
                     // Policies match by name, so any policy value with the same Name counts as
                     // this one.
-                    if (key.locale == locale && key.policy.Equals(policy))
+                    if (key.language == locale && key.policy.Equals(policy))
                         toRemove.Add(key);
                 }
 
