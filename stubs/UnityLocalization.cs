@@ -39,16 +39,10 @@ namespace UnityEngine.Localization.Settings
         public SmartFormatter SmartFormatter { get; } = new SmartFormatter();
 
         public StringTable AddTable(string tableName, Locale locale)
-        {
-            lock (_tables)
-                return _tables[(tableName, locale)] = new StringTable();
-        }
+            => _tables[(tableName, locale)] = new StringTable();
 
         public StringTable GetTable(string tableName, Locale locale)
-        {
-            lock (_tables)
-                return _tables.TryGetValue((tableName, locale), out var table) ? table : null;
-        }
+            => _tables.TryGetValue((tableName, locale), out var table) ? table : null;
     }
 
     /// <summary>
@@ -60,16 +54,10 @@ namespace UnityEngine.Localization.Settings
         private readonly Dictionary<(string, Locale), AssetTable> _tables = new();
 
         public AssetTable AddTable(string tableName, Locale locale)
-        {
-            lock (_tables)
-                return _tables[(tableName, locale)] = new AssetTable();
-        }
+            => _tables[(tableName, locale)] = new AssetTable();
 
         public AsyncOperationHandle<AssetTable> GetTableAsync(string tableName, Locale locale)
-        {
-            lock (_tables)
-                return AsyncOperationHandle<AssetTable>.Complete(_tables.TryGetValue((tableName, locale), out var table) ? table : null);
-        }
+            => AsyncOperationHandle<AssetTable>.Complete(_tables.TryGetValue((tableName, locale), out var table) ? table : null);
     }
 }
 
@@ -83,16 +71,10 @@ namespace UnityEngine.Localization.Tables
         private readonly Dictionary<string, StringTableEntry> _entries = new();
 
         public StringTableEntry AddEntry(string key, string value)
-        {
-            lock (_entries)
-                return _entries[key] = new StringTableEntry { Value = value };
-        }
+            => _entries[key] = new StringTableEntry { Value = value };
 
         public StringTableEntry GetEntry(string key)
-        {
-            lock (_entries)
-                return _entries.TryGetValue(key, out var entry) ? entry : null;
-        }
+            => _entries.TryGetValue(key, out var entry) ? entry : null;
     }
 
     /// <summary>
@@ -113,17 +95,10 @@ namespace UnityEngine.Localization.Tables
     {
         private readonly Dictionary<string, Object> _assets = new();
 
-        public void AddEntry(string key, Object asset)
-        {
-            lock (_assets)
-                _assets[key] = asset;
-        }
+        public void AddEntry(string key, Object asset) => _assets[key] = asset;
 
         public AsyncOperationHandle<T> GetAssetAsync<T>(string key) where T : Object
-        {
-            lock (_assets)
-                return AsyncOperationHandle<T>.Complete(_assets.TryGetValue(key, out var asset) ? asset as T : null);
-        }
+            => AsyncOperationHandle<T>.Complete(_assets.TryGetValue(key, out var asset) ? asset as T : null);
     }
 }
 
