@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Mosaic.Localization.Runtime.Abstractions;
 using Mosaic.Localization.Runtime.Core.SmartString;
+using UnityEngine.Localization.Settings;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -36,6 +37,15 @@ namespace Mosaic.Localization.Runtime.Tests
             Assert.Same(_game.EuropeFlag, await assets.LocalizeAsync<Object>(Flag));
             Assert.Same(_game.Coin, await assets.LocalizeAsync<Object>(Coin));
             Assert.Null(await assets.LocalizeAsync<Object>(Gem));
+
+            // A missing asset or table is looked up again on the next call.
+            var gem = new Object();
+            LocalizationSettings.AssetDatabase.GetTableAsync("GL_Icons", _game.En).Result.AddEntry("Gem", gem);
+            Assert.Same(gem, await assets.LocalizeAsync<Object>(Gem));
+            var global = _game.Global.LocalePolicy;
+            Assert.Null(await assets.LocalizeAsync<Object>(Flag, _game.De, global));
+            LocalizationSettings.AssetDatabase.AddTable("GL_Icons", _game.De).AddEntry("Flag", gem);
+            Assert.Same(gem, await assets.LocalizeAsync<Object>(Flag, _game.De, global));
         }
 
         [Fact]

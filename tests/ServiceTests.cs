@@ -24,6 +24,11 @@ namespace Mosaic.Localization.Runtime.Tests
             service = new LocalizationService(_game.Configuration, _game.De);
             Assert.Same(_game.En, service.Language);
             Assert.Same(_game.En, LocalizationSettings.SelectedLocale);
+
+            // A policy that the configuration does not list gives way to the default locale's.
+            service = new LocalizationService(_game.Configuration, new LocalePolicy { Name = "Mars" }, _game.Fr);
+            Assert.Equal("Europe", service.LocalePolicy.Name);
+            Assert.Same(_game.Fr, service.Language);
         }
 
         [Fact]

@@ -85,6 +85,10 @@ namespace Mosaic.Localization.Runtime.Service
                 return;
 
             SetLocalePolicyInternal(policy);
+            // A rejected policy leaves the current one in place, so nothing changed.
+            if (LocalePolicy != policy)
+                return;
+
             // A policy that lacks the current language forces a switch to its default, raising the
             // language event before the policy event.
             if (!LocalePolicy.Languages.Contains(Language))
@@ -110,10 +114,12 @@ namespace Mosaic.Localization.Runtime.Service
         {
             var match = Configuration.Locales.FirstOrDefault(l => l.LocalePolicy == policy);
             // An unregistered policy is logged and ignored, leaving the previous policy in place;
-            // during construction that leaves LocalePolicy null.
+            // during construction, when there is none yet, the default locale's policy is taken.
             if (match == null)
             {
                 Debug.LogError("[Localization] Locale policy is not registered in the configuration.");
+                if (LocalePolicy == default)
+                    LocalePolicy = Configuration.DefaultLocale.LocalePolicy;
                 return;
             }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.AddressableAssets;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
@@ -102,20 +103,23 @@ public partial class AssetLocalizer : Abstractions.IAssetLocalizer
 	{
 		var resolvedEntry = entry.WithPrefix(tablePrefix);
 		// The registry keys the handle by resolved entry, locale and policy; the factory runs only
-		// when no handle exists for that key.
+		// when no handle exists for that key. A missing table or a failed load throws, so the
+		// registry keeps no handle and a later call loads again.
 		await _assetRegistry.GetOrCreate(resolvedEntry, locale, policy, async () =>
 		{
 			AssetTable? table = await GetTableAsync(resolvedEntry.ResolvedTable, locale, ct);
 			if (table == null)
-				return default;
+				throw new KeyNotFoundException($"Asset table not found: {resolvedEntry.ResolvedTable}");
 
 			var handle = table.GetAssetAsync<Object>(resolvedEntry.Key);
 			// Cancellation stops only the wait; the Addressables load itself keeps running.
 			await handle.Task.WithCancellation(ct);
-			if (handle.Status != UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded
-				&& !ct.IsCancellationRequested)
+			if (handle.Status != UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded)
 			{
-				Debug.LogWarning($"[Localization] Asset load failed: {resolvedEntry.Key} ({resolvedEntry.Prefix} + {resolvedEntry.Table})");
+				if (!ct.IsCancellationRequested)
+					Debug.LogWarning($"[Localization] Asset load failed: {resolvedEntry.Key} ({resolvedEntry.Prefix} + {resolvedEntry.Table})");
+				Addressables.Release(handle);
+				throw new KeyNotFoundException($"Asset load failed: {resolvedEntry.Key}");
 			}
 			return handle;
 		});
