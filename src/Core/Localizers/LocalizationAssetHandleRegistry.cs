@@ -116,7 +116,7 @@ namespace Mosaic.Localization.Runtime.Core.Localizers
             {
                 // Keys are gathered first because removing from a dictionary while enumerating its
                 // keys throws.
-                var toRemove = new List<(LocalizationEntry table, Locale locale, LocalePolicy policy)>();
+                var toRemove = new List<(LocalizationEntry entry, Locale language, LocalePolicy policy)>();
 
                 foreach (var key in _loaded.Keys)
                 {

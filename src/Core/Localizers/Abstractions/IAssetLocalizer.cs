@@ -8,7 +8,7 @@ using UnityEngine.Localization;
 namespace Mosaic.Localization.Runtime.Core.Localizers.Abstractions
 {
     /// <summary>
-    /// Overloads without a language and policy presumably use the service's current ones, as the
+    /// Overloads without a language and policy use the service's current ones, as the
     /// string localizer does.
     /// </summary>
     public interface IAssetLocalizer
